@@ -123,8 +123,8 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
-        // Bundles here are placeholder files: no bundle format is read.
-        public static AssetBundle LoadFromFile(string path) => new AssetBundle { name = Path.GetFileName(path) };
+        // Bundles here are placeholder files: only the "UnityFS" signature is read, and any other file loads as null.
+        public static AssetBundle LoadFromFile(string path) => File.ReadAllText(path).StartsWith("UnityFS") ? new AssetBundle { name = Path.GetFileName(path) } : null;
 
         public T LoadAsset<T>(string name) where T : Object => new GameObject(name) as T;
     }

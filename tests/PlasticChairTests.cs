@@ -12,15 +12,16 @@ using static PlasticChair.PlasticChair;
 
 namespace Tests
 {
-    // Starts the plug-in once for the run, as the loader does, with a second blank chair bundle beside the shipped
-    // one and a saved choice that a bundle backs.
+    // Starts the plug-in once for the run, as the loader does, with a second blank chair bundle and its build's
+    // manifest beside the shipped one, and a saved choice that a bundle backs.
     public class Started
     {
         public readonly string[] namesAtStart;
 
         public Started()
         {
-            File.WriteAllBytes(Path.Combine(ChairPath(), "garden_chair"), new byte[0]);
+            File.WriteAllText(Path.Combine(ChairPath(), "garden_chair"), "UnityFS");
+            File.WriteAllText(Path.Combine(ChairPath(), "garden_chair.manifest"), "ManifestFileVersion: 0");
             MonoSingleton<PrefsManager>.Instance.SetInt("chairStorage", 1);
             new GameObject("BepInEx_Manager").AddComponent<PlasticChair.PlasticChair>();
             namesAtStart = Buttons.Select(b => b.displayName).ToArray();

@@ -98,8 +98,10 @@ namespace PlasticChair
             foreach (System.IO.FileInfo f in info)
             {
                 // Every file in the folder is loaded as a bundle in directory order, and that
-                // order fixes the saved index of each chair.
-                UltraChair.Add(AssetBundle.LoadFromFile(Path.Combine(ChairPath(), f.Name)));
+                // order fixes the saved index of each chair. A file that is no bundle, such as a
+                // build's .manifest, loads as null and is skipped.
+                AssetBundle bundle = AssetBundle.LoadFromFile(Path.Combine(ChairPath(), f.Name));
+                if (bundle != null) UltraChair.Add(bundle);
             }
         }
 
