@@ -66,8 +66,8 @@ namespace Tests
             Assert.Equal("Chairs", ((ConfigHeader)config.rootPanel.fields[0]).text);
             Assert.Equal<object>(Buttons, config.rootPanel.fields.Skip(1));
             Dictionary<string, string> proper = new Dictionary<string, string> { ["ultra_lawn_chair"] = "Ultra Lawn Chair", ["garden_chair"] = "Garden Chair" };
-            Assert.Equal(proper.Keys.Order(), UltraChair.Select(b => b.name).Order());
-            string[] expected = new[] { "Default" }.Concat(UltraChair.Select(b => proper[b.name])).ToArray();
+            Assert.Equal(proper.Keys.Order(), ChairBundles.Select(b => b.name).Order());
+            string[] expected = new[] { "Default" }.Concat(ChairBundles.Select(b => proper[b.name])).ToArray();
             expected[1] += " [SELECTED]";
             Assert.Equal(expected, started.namesAtStart);
             Assert.True(File.Exists(new Uri(config.iconURL).LocalPath));
@@ -94,7 +94,7 @@ namespace Tests
         [Fact]
         public void ASavedChairWithNoBundleFallsBackToDefault()
         {
-            MonoSingleton<PrefsManager>.Instance.SetInt("chairStorage", UltraChair.Count + 1);
+            MonoSingleton<PrefsManager>.Instance.SetInt("chairStorage", ChairBundles.Count + 1);
             LoadLastSelected();
             Assert.Equal(0, Selected);
             Assert.Equal(0, SavedChair);

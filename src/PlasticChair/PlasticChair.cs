@@ -25,11 +25,11 @@ namespace PlasticChair
 
     public class PlasticChair : BaseUnityPlugin
     {
-        public static string modlocat;
-        public static List<AssetBundle> UltraChair = new List<AssetBundle>();
+        public static string modLocation;
+        public static List<AssetBundle> ChairBundles = new List<AssetBundle>();
         public static List<ButtonField> Buttons = new List<ButtonField>();
         public static int Selected = 2;
-        public static ManualLogSource Cl;
+        public static ManualLogSource Log;
         public static PlasticChair LP;
         public const string Name = "Plastic Chair";
         public const string Version = "1.0.0";
@@ -43,8 +43,8 @@ namespace PlasticChair
             config = PluginConfigurator.Create(Name, GUID);
 
             config.SetIconWithURL("file://" + Path.Combine(ModPath(), "icon.png"));
-            modlocat = ModPath();
-            Cl = Logger;
+            modLocation = ModPath();
+            Log = Logger;
             LoadPrefabs();
             MakeButtons();
             LoadLastSelected();
@@ -57,7 +57,7 @@ namespace PlasticChair
             int save = MonoSingleton<PrefsManager>.Instance.GetInt("chairStorage", 2);
             // Button index 0 is the default and chair N sits at index N, backed by bundle N-1. A
             // saved value with no bundle behind it falls back to the default and is written back.
-            if (UltraChair.ElementAtOrDefault(save - 1) == null)
+            if (ChairBundles.ElementAtOrDefault(save - 1) == null)
             {
                 Selected = 0;
                 MonoSingleton<PrefsManager>.Instance.SetInt("chairStorage", Selected);
@@ -72,7 +72,7 @@ namespace PlasticChair
             // default at index 0.
             Buttons[Selected].displayName = addSelected(Buttons[Selected].displayName);
             // Logs the stored value, which can differ from Selected after the fallback above.
-            Cl.LogInfo("Selected " + save);
+            Log.LogInfo("Selected " + save);
         }
 
 
@@ -101,7 +101,7 @@ namespace PlasticChair
                 // order fixes the saved index of each chair. A file that is no bundle, such as a
                 // build's .manifest, loads as null and is skipped.
                 AssetBundle bundle = AssetBundle.LoadFromFile(Path.Combine(ChairPath(), f.Name));
-                if (bundle != null) UltraChair.Add(bundle);
+                if (bundle != null) ChairBundles.Add(bundle);
             }
         }
 
@@ -112,32 +112,32 @@ namespace PlasticChair
             int count = 1;
             // Shared by every button closure, so it is only a scratch copy of the previous choice.
             int lastSelected = 0;
-            ButtonField bf = new ButtonField(config.rootPanel, "Default", GUID);
-            Buttons.Add(bf);
-            bf.onClick += (() =>
+            ButtonField defaultButton = new ButtonField(config.rootPanel, "Default", GUID);
+            Buttons.Add(defaultButton);
+            defaultButton.onClick += (() =>
             {
                 lastSelected = Selected;
                 Selected = 0;
                 MonoSingleton<PrefsManager>.Instance.SetInt("chairStorage", Selected);
-                Cl.LogInfo("Selected " + Selected);
+                Log.LogInfo("Selected " + Selected);
                 Buttons[Selected].displayName = addSelected(Buttons[Selected].displayName);
                 // Clicking the button that is already chosen skips the removal, so its tag stays.
                 if (lastSelected != Selected) Buttons[lastSelected].displayName = removeSelected(Buttons[lastSelected].displayName);
             });
             
-            foreach (AssetBundle bundle in UltraChair)
+            foreach (AssetBundle bundle in ChairBundles)
             {
                 // A per-iteration copy, so each closure keeps its own index instead of the final
                 // count.
-                int temp = count;
-                ButtonField bfTemp = new ButtonField(config.rootPanel, CreateNameProper(bundle.name), GUID);
-                Buttons.Add(bfTemp);
-                bfTemp.onClick += (() =>
+                int index = count;
+                ButtonField button = new ButtonField(config.rootPanel, CreateNameProper(bundle.name), GUID);
+                Buttons.Add(button);
+                button.onClick += (() =>
                 {
                     lastSelected = Selected;
-                    Selected = temp;
+                    Selected = index;
                     MonoSingleton<PrefsManager>.Instance.SetInt("chairStorage", Selected);
-                    Cl.LogInfo("Selected " + Selected);
+                    Log.LogInfo("Selected " + Selected);
                     Buttons[Selected].displayName = addSelected(Buttons[Selected].displayName);
                     if (lastSelected != Selected) Buttons[lastSelected].displayName = removeSelected(Buttons[lastSelected].displayName);
                 });
@@ -202,7 +202,7 @@ namespace PlasticChair
                         // place as the parent of the new chair.
                         if (m.gameObject.name == "Throne")
                         {
-                            Cl.LogInfo("Found");
+                            Log.LogInfo("Found");
                             foreach (ProBuilderMesh mChild in m.GetComponentsInChildren<ProBuilderMesh>())
                             {
                                 mChild.Clear();
@@ -213,15 +213,15 @@ namespace PlasticChair
                             m.Rebuild();
                             m.Refresh();
                             // Each bundle must hold an asset with this exact name.
-                            GameObject prefab = UltraChair[Selected - 1].LoadAsset<GameObject>("Ultra_LawnChair");
-                            var quat = Quaternion.Euler(-90, 0, -90);
-                            var vec3 = m.gameObject.transform.position;
+                            GameObject prefab = ChairBundles[Selected - 1].LoadAsset<GameObject>("Ultra_LawnChair");
+                            var rotation = Quaternion.Euler(-90, 0, -90);
+                            var position = m.gameObject.transform.position;
                             // Offset and rotation are set in world space before parenting, so the
                             // parent's transform does not change them. The scale below is local,
                             // relative to the parent.
-                            vec3.z -= 2.71f;
-                            GameObject ammo_ball = Instantiate(prefab, vec3, quat, m.gameObject.transform);
-                            ammo_ball.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+                            position.z -= 2.71f;
+                            GameObject chair = Instantiate(prefab, position, rotation, m.gameObject.transform);
+                            chair.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
                             
                         }
                     }
