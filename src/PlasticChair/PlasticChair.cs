@@ -39,7 +39,7 @@ namespace PlasticChair
         {
             Harmony harmony = new Harmony("org.Crash.FuckObberio");
             harmony.PatchAll(Assembly.GetExecutingAssembly());
-            Logger.LogInfo($"Plugin crash.ultrakill.plasticchair is loaded!");
+            Logger.LogInfo($"Plugin {GUID} is loaded!");
             config = PluginConfigurator.Create(Name, GUID);
 
             config.SetIconWithURL("file://" + Path.Combine(ModPath(), "icon.png"));
@@ -80,22 +80,17 @@ namespace PlasticChair
         public static string addSelected(string s)
         {
             // Stripping first keeps the tag from being added twice when a name is already marked.
-            string name = s.Replace(" [SELECTED]", "");
-            name = name + " [SELECTED]";
-            return name;
+            return s.Replace(" [SELECTED]", "") + " [SELECTED]";
         }
 
         public static string removeSelected(string s)
         {
-            string name = s.Replace(" [SELECTED]", "");
-            return name;
+            return s.Replace(" [SELECTED]", "");
         }
 
         public static void LoadPrefabs()
         {
-            System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(ChairPath());
-            System.IO.FileInfo[] info = dir.GetFiles();
-            foreach (System.IO.FileInfo f in info)
+            foreach (FileInfo f in new DirectoryInfo(ChairPath()).GetFiles())
             {
                 // Every file in the folder is loaded as a bundle in directory order, and that
                 // order fixes the saved index of each chair. A file that is no bundle, such as a
@@ -108,7 +103,7 @@ namespace PlasticChair
         public static void MakeButtons()
         {        
             // Creating the header first places it above all chair buttons in the panel.
-            ConfigHeader ch2 = new ConfigHeader(config.rootPanel, "Chairs", 24);
+            new ConfigHeader(config.rootPanel, "Chairs", 24);
             int count = 1;
             // Shared by every button closure, so it is only a scratch copy of the previous choice.
             int lastSelected = 0;
@@ -147,13 +142,10 @@ namespace PlasticChair
 
         public static string CreateNameProper(string s)
         {
-            string output = s;
             // A fixed culture gives the same casing on every machine. For example
             // "ultra_lawn_chair" becomes "Ultra Lawn Chair".
             TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
-            output = output.Replace("_", " ");
-            output = textInfo.ToTitleCase(output);
-            return output;
+            return textInfo.ToTitleCase(s.Replace("_", " "));
         }
 
         public static string GameDirectory()
@@ -193,8 +185,7 @@ namespace PlasticChair
             // Zero means the default, so levels are left untouched.
             if(Selected != 0)
             {
-                var objectsInScene = GetAllObjectsInScene();
-                foreach (GameObject g in objectsInScene)
+                foreach (GameObject g in GetAllObjectsInScene())
                 {
                     foreach (ProBuilderMesh m in g.GetComponents<ProBuilderMesh>())
                     {
@@ -232,8 +223,7 @@ namespace PlasticChair
         {
             List<GameObject> objectsInScene = new List<GameObject>();
 
-            foreach (GameObject go in Resources.FindObjectsOfTypeAll(typeof(GameObject))
-                                                .Cast<GameObject>())
+            foreach (GameObject go in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
             {
                 // FindObjectsOfTypeAll also returns assets and hidden objects. Keeping only those
                 // with no hide flags leaves the objects of loaded scenes.
